@@ -1,0 +1,156 @@
+namespace OBTAVEL.ADS.TargetAd.Example
+{
+	using System;
+	using System.IO;
+	using com.psvplugins.ads;
+	using OBTAVEL.ADS.TargetAd.Server;
+	using UnityEngine;
+	using UnityEngine.EventSystems;
+	using UnityEngine.UI;
+
+	/// <summary>
+	/// The host's part: plays Unity and the game around the plug-in. Start sets the engine
+	/// stand-in up and starts the plug-in as the game's start does; each job then runs frames until
+	/// it ends, tapping as a player would.
+	/// </summary>
+	public static class Host
+	{
+		private const int maxFrames = 5000;
+
+		public static AdServer server;
+
+		public static void Start(string dataFolder, string cacheFolder, params string[] installedApps)
+		{
+			Application.platform = RuntimePlatform.Android;
+			Application.temporaryCachePath = cacheFolder;
+			Directory.CreateDirectory(cacheFolder);
+			OBTAVELAdAdapter.installed.Clear();
+			OBTAVELAdAdapter.installed.AddRange(installedApps);
+			if (server == null)
+				server = new AdServer(dataFolder);
+			server.dataFolder = dataFolder;
+			Engine.webAddress = server.address;
+			AwakeStatic.AwakeAll();
+		}
+
+		public static Game Interstitial(string json, bool click)
+		{
+			var game = new Game();
+			var ad = new Unity.InterstitialListener((Unity.IInterstitialProvider)game, ServerParams.FromJson(json));
+			Play(ad, game, click, () => true);
+			return game;
+		}
+
+		/// <summary>
+		/// Requests and shows the ad, prints what the player sees once the install panel is up, then
+		/// taps install (with click) or close whenever it is enabled and mayClose agrees.
+		/// </summary>
+		private static void Play(Unity.InterstitialListener ad, Game game, bool click, Func<bool> mayClose)
+		{
+			ad.Request();
+			RunUntil(() => game.loaded.HasValue);
+			if (!ad.IsLoaded())
+				return;
+
+			ad.Show();
+			RunUntil(() => game.closed || GameObject.Find("InstallPanel") != null);
+			PrintTree(ServiceContainer.canvas, string.Empty);
+			if (click)
+				Tap("InstallBtn");
+			CloseWhenEnabled(() => game.closed, mayClose);
+		}
+
+		private static void CloseWhenEnabled(Func<bool> closed, Func<bool> mayClose)
+		{
+			while (!closed())
+			{
+				RunUntil(() => closed() || mayClose() && IsEnabled("CloseBtn"));
+				if (closed() || !Tap("CloseBtn"))
+					return;
+				Engine.Frame();
+			}
+		}
+
+		public static void RunUntil(Func<bool> done)
+		{
+			for (int i = 0; i < maxFrames && !done(); i++)
+				Engine.Frame();
+		}
+
+		public static bool IsEnabled(string name)
+		{
+			var go = GameObject.Find(name);
+			return go != null && go.GetComponent<PointerClickHandler>().enabled;
+		}
+
+		/// <summary>
+		/// Taps the active object of that name; false when no enabled handler took the tap.
+		/// </summary>
+		public static bool Tap(string name)
+		{
+			Console.WriteLine("Tap " + name);
+			var go = GameObject.Find(name);
+			return go != null && ExecuteEvents.Execute(go, new PointerEventData(), ExecuteEvents.pointerClickHandler);
+		}
+
+		/// <summary>
+		/// Prints the active objects under t: names, texts, sprites and textures.
+		/// </summary>
+		public static void PrintTree(Transform t, string indent)
+		{
+			if (!t.gameObject.activeSelf)
+				return;
+			var line = indent + t.gameObject.name;
+			var text = t.GetComponent<Text>();
+			if (text != null)
+				line += " \"" + text.text + "\"";
+			var image = t.GetComponent<Image>();
+			if (image != null && image.sprite)
+				line += " sprite " + image.sprite.name + " " + image.sprite.texture.width + "x" + image.sprite.texture.height;
+			var raw = t.GetComponent<RawImage>();
+			if (raw != null && raw.texture)
+				line += " texture " + raw.texture.width + "x" + raw.texture.height;
+			Console.WriteLine(line);
+			for (int i = 0; i < t.childCount; i++)
+				PrintTree(t.GetChild(i), indent + "  ");
+		}
+
+		/// <summary>
+		/// The game's side of the ads: prints each event it receives.
+		/// </summary>
+		public sealed class Game : Unity.IInterstitialProvider, Unity.IRewardedProvider
+		{
+			public int? loaded;
+			public bool closed;
+			public bool completed;
+
+			public void OnLoaded(int error_code)
+			{
+				loaded = error_code;
+				Console.WriteLine("OnLoaded(" + error_code + ")");
+			}
+
+			public void OnShown()
+			{
+				Console.WriteLine("OnShown");
+			}
+
+			public void OnClosed()
+			{
+				closed = true;
+				Console.WriteLine("OnClosed");
+			}
+
+			public void OnCompleted()
+			{
+				completed = true;
+				Console.WriteLine("OnCompleted");
+			}
+
+			public void OnClicked()
+			{
+				Console.WriteLine("OnClicked");
+			}
+		}
+	}
+}
