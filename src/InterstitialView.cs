@@ -131,6 +131,9 @@ namespace OBTAVEL.ADS.TargetAd
             DelayedCallHandler.Invoke(this, HideInfoGroup, 5, true, unscaledTime: true);
 
             var panelHeight = CalculateBottomPanelHeight();
+            // The stop below also ends the wait that restores the sleep setting, so it is restored
+            // here, before the replay saves it again.
+            RestoreSleepTimeout();
             // Stops any panel or promo animation still running on closeButton so two animations
             // never drive the same rect.
             closeButton.StopAllCoroutines();
