@@ -42,6 +42,18 @@ namespace OBTAVEL.ADS.TargetAd.Example
 		}
 
 		/// <summary>
+		/// A rewarded video: close is tapped once the video has ended or, with skip, as soon as it is
+		/// enabled.
+		/// </summary>
+		public static Game Rewarded(string json, bool skip)
+		{
+			var game = new Game();
+			var ad = new Unity.InterstitialListener((Unity.IRewardedProvider)game, ServerParams.FromJson(json));
+			Play(ad, game, false, () => skip || game.completed);
+			return game;
+		}
+
+		/// <summary>
 		/// Requests and shows the ad, prints what the player sees once the install panel is up, then
 		/// taps install (with click) or close whenever it is enabled and mayClose agrees.
 		/// </summary>

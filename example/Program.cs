@@ -5,7 +5,7 @@ namespace OBTAVEL.ADS.TargetAd.Example
 	using System.IO;
 
 	/// <summary>
-	/// dotnet run --project example -- JOB [SERVER_PARAMS_JSON] [--data DIR] [--installed a,b] [--click]
+	/// dotnet run --project example -- JOB [SERVER_PARAMS_JSON] [--data DIR] [--installed a,b] [--click] [--skip]
 	/// </summary>
 	public static class Program
 	{
@@ -37,8 +37,11 @@ namespace OBTAVEL.ADS.TargetAd.Example
 				case "interstitial":
 					Host.Interstitial(json, flags.Contains("--click"));
 					break;
+				case "rewarded":
+					Host.Rewarded(json, flags.Contains("--skip"));
+					break;
 				default:
-					Console.WriteLine("jobs: interstitial");
+					Console.WriteLine("jobs: interstitial, rewarded");
 					return 2;
 			}
 			Host.server.Dispose();
