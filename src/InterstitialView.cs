@@ -37,7 +37,7 @@ namespace OBTAVEL.ADS.TargetAd
         /// <summary>
         /// Holds Screen.sleepTimeout from before playback so RestoreSleepTimeout can put it back.
         /// </summary>
-        private int screenSleepDelay;
+        private int screenSleepDelay = Screen.sleepTimeout;
 
         /// <summary>
         /// True while no video is playing: static-only content, a finished or skipped video, or a

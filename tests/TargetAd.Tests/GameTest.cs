@@ -38,13 +38,14 @@ namespace OBTAVEL.ADS.TargetAd.Tests
 			Engine.Reset();
 			TargetAdManager.contentData = null;
 			SystemInfo.systemMemorySize = 4096;
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 			Host.Start(data ?? SampleData, cache, installed);
 		}
 
 		/// <summary>A copy of the sample data, changed by change.</summary>
 		protected string Data(Action<string> change)
 		{
-			var copy = Path.Combine(cache, "data");
+			var copy = Directory.CreateTempSubdirectory("targetad-data").FullName;
 			foreach (var file in Directory.GetFiles(SampleData, "*", SearchOption.AllDirectories))
 			{
 				var target = Path.Combine(copy, Path.GetRelativePath(SampleData, file));

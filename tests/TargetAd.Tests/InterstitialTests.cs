@@ -1,6 +1,7 @@
 namespace OBTAVEL.ADS.TargetAd.Tests
 {
 	using OBTAVEL.ADS.TargetAd.Example;
+	using UnityEngine;
 	using Xunit;
 
 	public class InterstitialTests : GameTest
@@ -16,6 +17,7 @@ namespace OBTAVEL.ADS.TargetAd.Tests
 			Assert.True(game.closed);
 			AssertInOrder("OnLoaded(-1)", "state=Shown", "OnShown", "Text \"5\"", "Text \"Block Tower\"", "Tap CloseBtn", "OnClosed");
 			Assert.Equal(2, Saved()[0].models[0].hits);
+			Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
 		}
 
 		[Fact]
