@@ -54,6 +54,19 @@ namespace OBTAVEL.ADS.TargetAd.Example
 		}
 
 		/// <summary>
+		/// A banner; with click, the game calls the click action it got, as a tap on the banner does.
+		/// </summary>
+		public static Game Banner(string json, bool click)
+		{
+			var game = new Game();
+			new BannerObject(game, ServerParams.FromJson(json)).Request();
+			RunUntil(() => game.loaded.HasValue);
+			if (click && game.bannerClick != null)
+				game.bannerClick();
+			return game;
+		}
+
+		/// <summary>
 		/// Requests and shows the ad, prints what the player sees once the install panel is up, then
 		/// taps install (with click) or close whenever it is enabled and mayClose agrees.
 		/// </summary>
@@ -130,9 +143,10 @@ namespace OBTAVEL.ADS.TargetAd.Example
 		/// <summary>
 		/// The game's side of the ads: prints each event it receives.
 		/// </summary>
-		public sealed class Game : Unity.IInterstitialProvider, Unity.IRewardedProvider
+		public sealed class Game : Unity.IInterstitialProvider, Unity.IRewardedProvider, IBannerListener
 		{
 			public int? loaded;
+			public Action bannerClick;
 			public bool closed;
 			public bool completed;
 
@@ -162,6 +176,19 @@ namespace OBTAVEL.ADS.TargetAd.Example
 			public void OnClicked()
 			{
 				Console.WriteLine("OnClicked");
+			}
+
+			public void OnAdLoaded(Action OnClick, string appName, Sprite appIcon, Sprite installIcon, byte[] backgroundImage)
+			{
+				loaded = TargetAdManager.CODE_OK;
+				bannerClick = OnClick;
+				Console.WriteLine("OnAdLoaded(" + appName + ", icon " + appIcon.texture.width + "x" + appIcon.texture.height + ", badge " + installIcon.texture.width + "x" + installIcon.texture.height + ", image " + backgroundImage.Length + " bytes)");
+			}
+
+			public void OnAdFailedToLoad(int code)
+			{
+				loaded = code;
+				Console.WriteLine("OnAdFailedToLoad(" + code + ")");
 			}
 		}
 	}

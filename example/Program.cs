@@ -40,8 +40,11 @@ namespace OBTAVEL.ADS.TargetAd.Example
 				case "rewarded":
 					Host.Rewarded(json, flags.Contains("--skip"));
 					break;
+				case "banner":
+					Host.Banner(json, flags.Contains("--click"));
+					break;
 				default:
-					Console.WriteLine("jobs: interstitial, rewarded");
+					Console.WriteLine("jobs: interstitial, rewarded, banner");
 					return 2;
 			}
 			Host.server.Dispose();
