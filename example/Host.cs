@@ -67,6 +67,39 @@ namespace OBTAVEL.ADS.TargetAd.Example
 		}
 
 		/// <summary>
+		/// Plays the Java side of a native interstitial or rewarded ad: builds it through the
+		/// registered factory, shows it once loaded, taps close (for rewarded, after the video has
+		/// ended), then destroys it.
+		/// </summary>
+		public static OBTAVELAdAdapter NativeInterstitial(string json, bool rewarded)
+		{
+			var adapter = new OBTAVELAdAdapter();
+			var ad = (AndroidJavaProxy)OBTAVELAdAdapter.factory.Invoke("BuildInterstitial", new object[] { adapter, json, rewarded });
+			RunUntil(() => adapter.calls.Count > 0);
+			if (adapter.calls[0] == "onAdLoaded()")
+			{
+				ad.Invoke("Show", new object[0]);
+				CloseWhenEnabled(() => adapter.calls.Contains("onAdClosed()"), () => !rewarded || adapter.calls.Contains("onVideoCompleted()"));
+			}
+			ad.Invoke("Destroy", new object[0]);
+			Engine.Frame();
+			return adapter;
+		}
+
+		/// <summary>
+		/// Plays the Java side of a native banner; with click, runs the Runnable it got.
+		/// </summary>
+		public static OBTAVELAdAdapter NativeBanner(string json, bool click)
+		{
+			var adapter = new OBTAVELAdAdapter();
+			OBTAVELAdAdapter.factory.Invoke("BuildBanner", new object[] { adapter, json });
+			RunUntil(() => adapter.calls.Count > 0);
+			if (click && adapter.onClick != null)
+				adapter.onClick();
+			return adapter;
+		}
+
+		/// <summary>
 		/// Requests and shows the ad, prints what the player sees once the install panel is up, then
 		/// taps install (with click) or close whenever it is enabled and mayClose agrees.
 		/// </summary>

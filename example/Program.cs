@@ -43,8 +43,15 @@ namespace OBTAVEL.ADS.TargetAd.Example
 				case "banner":
 					Host.Banner(json, flags.Contains("--click"));
 					break;
+				case "native-interstitial":
+				case "native-rewarded":
+					Host.NativeInterstitial(json, args[0] == "native-rewarded");
+					break;
+				case "native-banner":
+					Host.NativeBanner(json, flags.Contains("--click"));
+					break;
 				default:
-					Console.WriteLine("jobs: interstitial, rewarded, banner");
+					Console.WriteLine("jobs: interstitial, rewarded, banner, native-interstitial, native-rewarded, native-banner");
 					return 2;
 			}
 			Host.server.Dispose();
