@@ -166,7 +166,7 @@ namespace OBTAVEL.ADS.TargetAd
             var isDeleteCached = true;
             for(int i = 0; i < Count; i++)
             {
-                if(data[i].alias == cachedApp.alias)
+                if(data[i] != cachedApp && data[i].alias == cachedApp.alias)
                 {
                     isDeleteCached = false;
                     break;
