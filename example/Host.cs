@@ -100,6 +100,33 @@ namespace OBTAVEL.ADS.TargetAd.Example
 		}
 
 		/// <summary>
+		/// An InterstitialObject with a listener of delegates (Dummy.InterstitialListener): requested,
+		/// shown once loaded, closed as soon as close is enabled.
+		/// </summary>
+		public static bool? Delegates(string json)
+		{
+			bool? loaded = null;
+			var closed = false;
+			var listener = new Dummy.InterstitialListener
+			{
+				OnLoaded = () => { loaded = true; Console.WriteLine("OnLoaded"); },
+				OnLoadedFailed = () => { loaded = false; Console.WriteLine("OnLoadedFailed"); },
+				OnOpen = () => Console.WriteLine("OnOpen"),
+				OnClosed = () => { closed = true; Console.WriteLine("OnClosed"); },
+				OnClick = () => Console.WriteLine("OnClick"),
+			};
+			var ad = new InterstitialObject(listener, ServerParams.FromJson(json), false);
+			ad.Request();
+			RunUntil(() => loaded.HasValue);
+			if (loaded == true)
+			{
+				ad.ShowInterstitial();
+				CloseWhenEnabled(() => closed, () => true);
+			}
+			return loaded;
+		}
+
+		/// <summary>
 		/// Requests and shows the ad, prints what the player sees once the install panel is up, then
 		/// taps install (with click) or close whenever it is enabled and mayClose agrees.
 		/// </summary>

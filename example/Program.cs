@@ -50,8 +50,11 @@ namespace OBTAVEL.ADS.TargetAd.Example
 				case "native-banner":
 					Host.NativeBanner(json, flags.Contains("--click"));
 					break;
+				case "delegates":
+					Host.Delegates(json);
+					break;
 				default:
-					Console.WriteLine("jobs: interstitial, rewarded, banner, native-interstitial, native-rewarded, native-banner");
+					Console.WriteLine("jobs: interstitial, rewarded, banner, native-interstitial, native-rewarded, native-banner, delegates");
 					return 2;
 			}
 			Host.server.Dispose();
