@@ -32,14 +32,21 @@ namespace OBTAVEL.ADS.TargetAd.Tests
 			Assert.DoesNotContain("state=Complete", Out);
 		}
 
-		[Fact]
-		public void MuteReplayAndLoadingOverlay()
+		/// <summary>A new game with a rewarded ad for the game loaded.</summary>
+		private Unity.InterstitialListener Loaded(Host.Game game)
 		{
 			Start();
-			var game = new Host.Game();
 			var ad = new Unity.InterstitialListener((Unity.IRewardedProvider)game, ServerParams.FromJson(rewardedLow));
 			ad.Request();
 			Host.RunUntil(ad.IsLoaded);
+			return ad;
+		}
+
+		[Fact]
+		public void MuteReplayAndLoadingOverlay()
+		{
+			var game = new Host.Game();
+			var ad = Loaded(game);
 			ad.Show();
 			Assert.NotNull(GameObject.Find("LoadingUI"));
 
@@ -64,11 +71,8 @@ namespace OBTAVEL.ADS.TargetAd.Tests
 		[Fact]
 		public void MissingVideoFileFallsBackToTheStaticPromo()
 		{
-			Start();
 			var game = new Host.Game();
-			var ad = new Unity.InterstitialListener((Unity.IRewardedProvider)game, ServerParams.FromJson(rewardedLow));
-			ad.Request();
-			Host.RunUntil(ad.IsLoaded);
+			var ad = Loaded(game);
 			File.Delete(Path.Combine(cache, "psvtargetadcache", "com.studio.racing.mp4"));
 			ad.Show();
 			Host.RunUntil(() => Host.IsEnabled("CloseBtn"));
