@@ -51,7 +51,7 @@ namespace OBTAVEL
 		{
 			var path = GetIconPath(alias);
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			File.WriteAllBytes(path, texture.EncodeToPNG());
+			File.WriteAllBytes(path, EncodeToPNG(texture));
 		}
 
 		private static string GetIconPath(string alias)
