@@ -860,7 +860,7 @@ namespace OBTAVEL.ADS.TargetAd
             var multiplierPanelHeigh = (1/0.7f) * Mathf.Abs(bottomPanelRect.sizeDelta.y - height);
             var currPanelSize = bottomPanelRect.sizeDelta.y;
 
-            closeButton.StartCoroutine(DOMoveInstallButton(true, height));
+            closeButton.StartCoroutine(DOMoveInstallButton(visible, height));
 
             while (bottomPanelRect.sizeDelta.y != height)
             {

@@ -69,6 +69,31 @@ namespace OBTAVEL.ADS.TargetAd.Tests
 		}
 
 		[Fact]
+		public void LandscapeReplayMovesTheInstallButtonToTheCorner()
+		{
+			var ad = Loaded(new Host.Game());
+			Screen.width = 1920;
+			Screen.height = 1080;
+			try
+			{
+				ad.Show();
+				Host.RunUntil(() => GameObject.Find("RestartBtn") != null);
+				Host.Tap("RestartBtn");
+				for (int i = 0; i < 15; i++)
+					Engine.Frame();
+
+				var install = GameObject.Find("InstallBtn").GetComponent<RectTransform>();
+				Assert.Equal(Vector2.one, install.anchorMin);
+				Assert.Equal(new Vector2(-70, -20), install.anchoredPosition);
+			}
+			finally
+			{
+				Screen.width = 1080;
+				Screen.height = 1920;
+			}
+		}
+
+		[Fact]
 		public void MissingVideoFileFallsBackToTheStaticPromo()
 		{
 			var game = new Host.Game();
