@@ -11,7 +11,7 @@ namespace OBTAVEL.ADS.TargetAd
 
         /// <summary>
         /// Strips numeric HTML entities such as "&amp;#39;" completely rather than decoding them;
-        /// the text needs a ';' after each "&amp;#".
+        /// from a "&amp;#" with no ';' after it the text is kept as it is.
         /// </summary>
         public static string UnencodeHtml(string str)
         {
@@ -20,6 +20,8 @@ namespace OBTAVEL.ADS.TargetAd
             while (i > -1)
             {
                 int num = (str.IndexOf(";", i) - i) + 1;
+                if (num <= 0)
+                    break;
                 str = str.Remove(i, num);
                 i = str.IndexOf("&#", i);
             }

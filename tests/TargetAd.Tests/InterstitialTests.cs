@@ -28,5 +28,11 @@ namespace OBTAVEL.ADS.TargetAd.Tests
 
 			AssertInOrder("state=Click", "OnClicked", "OpenURL market://details?id=com.studio.blocks&referrer=utm_source%3DOBTAVELTargetAd%26utm_medium%3DInterstitial%26utm_campaign%3Dobtavel_cpm_Low", "OnClosed");
 		}
+
+		[Fact]
+		public void TitleKeepsAnEntityMarkerWithoutSemicolon()
+		{
+			Assert.Equal("Farm &#38 Friends", FTPAppContent.UnencodeHtml("Farm &#38 Friends"));
+		}
 	}
 }
