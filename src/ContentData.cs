@@ -153,8 +153,8 @@ namespace OBTAVEL.ADS.TargetAd
                 }
             }
 
-            // With nothing ready after the cursor, wraps to the earliest ready app; otherwise the
-            // cursor stays unchanged.
+            // Wraps to the earliest ready app only after three ready apps before the cursor; with
+            // fewer, the cursor stays, so apps not cached yet still get their turn.
             if (noFoundCount > 2)
                 return anyIndex;
             return currIndex;
