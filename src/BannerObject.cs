@@ -82,8 +82,10 @@ namespace OBTAVEL.ADS.TargetAd
             else if (result == HttpStatusCode.NotFound)
             {
                 // A missing image on the server skips to the next app; deferring a frame keeps the
-                // search off this download callback's stack.
-                NextFrameCall.Add(FindNextCache);
+                // search off this download callback's stack. Back at the start, every app was tried.
+                if (TargetAdManager.contentData.smallBannerIndex == startSearchContetnIndex)
+                    adapter.OnAdFailedToLoad(3);
+                else NextFrameCall.Add(FindNextCache);
             }
             else
             {
@@ -114,8 +116,11 @@ namespace OBTAVEL.ADS.TargetAd
                 }
             }
 
-            // Missing icon or unreadable cached image falls through to the next app.
-            NextFrameCall.Add(FindNextCache);
+            // Missing icon or unreadable cached image falls through to the next app, until every app
+            // was tried.
+            if (TargetAdManager.contentData.smallBannerIndex == startSearchContetnIndex)
+                adapter.OnAdFailedToLoad(3);
+            else NextFrameCall.Add(FindNextCache);
         }
 
         public void OnClickAd()

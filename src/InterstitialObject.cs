@@ -166,7 +166,10 @@ namespace OBTAVEL.ADS.TargetAd
             }
             else if (result == HttpStatusCode.NotFound)
             {
-                NextFrameCall.Add (FindNextCache);
+                // Back at the start, every app was tried once.
+                if (TargetAdManager.contentData.GetIndex(settings.model) == startSearchContetnIndex)
+                    adapter.OnAdFailedToLoad(3);
+                else NextFrameCall.Add (FindNextCache);
             }
             else
             {

@@ -38,6 +38,14 @@ namespace OBTAVEL.ADS.TargetAd.Tests
 		}
 
 		[Fact]
+		public void IconThatNeverLoadsGivesNoFill()
+		{
+			Start(Data(d => File.Delete(Path.Combine(d, "Scr", "icon.png"))));
+
+			Assert.Equal(TargetAdManager.CODE_NO_FILL, Host.Banner(low, false).loaded);
+		}
+
+		[Fact]
 		public void NoBannerModelForTheDeviceGivesNoFill()
 		{
 			Start(Data(d =>

@@ -83,6 +83,14 @@ namespace OBTAVEL.ADS.TargetAd.Tests
 			}));
 
 			Assert.Equal(TargetAdManager.CODE_NO_FILL, Host.Interstitial(staticLow, false).loaded);
+
+			// With no fixed content a static model is picked again while its video is unchecked.
+			Start(Data(d =>
+			{
+				File.Delete(Path.Combine(d, "HomeVideoAd", "com.studio.blocks.jpg"));
+				File.WriteAllText(Path.Combine(d, "AdData", "OBTAVELAdTargetAndroid.json"), "{\"data\":[{\"alias\":\"com.studio.blocks\",\"models\":[{\"type\":0,\"hits\":3,\"content\":1}]}]}");
+			}));
+			Assert.Equal(TargetAdManager.CODE_NO_FILL, Host.Interstitial("{\"model\":0}", false).loaded);
 		}
 
 		[Fact]
