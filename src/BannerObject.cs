@@ -97,16 +97,15 @@ namespace OBTAVEL.ADS.TargetAd
         {
             if (cachedApp.icon)
             {
-                // Only banner-only models spend a show here; a negative count never decrements and
-                // never runs out.
-                if (modelApp.content == AdContent.BannerOnly && modelApp.hits > 0)
-                    modelApp.hits--;
-
                 try
                 {
                     Sprite badge = Resources.Load<Sprite>("HomeAds/installIcon");
                     byte[] texture = File.ReadAllBytes(cachedApp.GetImagePath());
                     adapter.OnAdLoaded(OnClickAd, cachedApp.name, cachedApp.icon, badge, texture);
+                    // Only banner-only models spend a show here; a negative count never decrements
+                    // and never runs out.
+                    if (modelApp.content == AdContent.BannerOnly && modelApp.hits > 0)
+                        modelApp.hits--;
                     TargetAdManager.AnalyticsLog(settings.model, "Banner", "Shown");
                     return;
                 }
