@@ -33,7 +33,7 @@ namespace OBTAVEL.ADS.TargetAd
 
         private void OnCachePrepared(int code)
         {
-            if (code != -1)
+            if (code != TargetAdManager.CODE_OK)
             {
                 adapter.OnAdFailedToLoad(code);
                 return;
@@ -69,8 +69,8 @@ namespace OBTAVEL.ADS.TargetAd
 
             } while (startSearchContetnIndex != currentIndex);
 
-            // Code 3 means no app has a usable banner for this model.
-            adapter.OnAdFailedToLoad(3);
+            // No app has a usable banner for this model.
+            adapter.OnAdFailedToLoad(TargetAdManager.CODE_NO_FILL);
         }
 
         private void OnBackgroundLoaded(HttpStatusCode result)
@@ -84,12 +84,12 @@ namespace OBTAVEL.ADS.TargetAd
                 // A missing image on the server skips to the next app; deferring a frame keeps the
                 // search off this download callback's stack. Back at the start, every app was tried.
                 if (TargetAdManager.contentData.smallBannerIndex == startSearchContetnIndex)
-                    adapter.OnAdFailedToLoad(3);
+                    adapter.OnAdFailedToLoad(TargetAdManager.CODE_NO_FILL);
                 else NextFrameCall.Add(FindNextCache);
             }
             else
             {
-                adapter.OnAdFailedToLoad(2);
+                adapter.OnAdFailedToLoad(TargetAdManager.CODE_NETWORK_ERROR);
             }
         }
 
@@ -118,7 +118,7 @@ namespace OBTAVEL.ADS.TargetAd
             // Missing icon or unreadable cached image falls through to the next app, until every app
             // was tried.
             if (TargetAdManager.contentData.smallBannerIndex == startSearchContetnIndex)
-                adapter.OnAdFailedToLoad(3);
+                adapter.OnAdFailedToLoad(TargetAdManager.CODE_NO_FILL);
             else NextFrameCall.Add(FindNextCache);
         }
 

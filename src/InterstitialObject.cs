@@ -46,7 +46,7 @@ namespace OBTAVEL.ADS.TargetAd
 
         private void OnCachePrepared (int code)
         {
-            if (code != -1)
+            if (code != TargetAdManager.CODE_OK)
             {
                 adapter.OnAdFailedToLoad(code);
                 return;
@@ -93,7 +93,7 @@ namespace OBTAVEL.ADS.TargetAd
             } while (startSearchContetnIndex != currentIndex);
 
             
-            adapter.OnAdFailedToLoad(3);
+            adapter.OnAdFailedToLoad(TargetAdManager.CODE_NO_FILL);
         }
 
         public void ShowInterstitial ()
@@ -109,7 +109,7 @@ namespace OBTAVEL.ADS.TargetAd
 
             int delay;
             // A rewarded placement with the default 5-second delay waits 60 seconds instead.
-            if (handleComplete && settings.delay == 5)
+            if (handleComplete && settings.delay == ServerParams.delayCloseSeconds)
                 delay = 60;
             else delay = settings.delay;
 
@@ -168,12 +168,12 @@ namespace OBTAVEL.ADS.TargetAd
             {
                 // Back at the start, every app was tried once.
                 if (TargetAdManager.contentData.GetIndex(settings.model) == startSearchContetnIndex)
-                    adapter.OnAdFailedToLoad(3);
+                    adapter.OnAdFailedToLoad(TargetAdManager.CODE_NO_FILL);
                 else NextFrameCall.Add (FindNextCache);
             }
             else
             {
-                adapter.OnAdFailedToLoad(2);
+                adapter.OnAdFailedToLoad(TargetAdManager.CODE_NETWORK_ERROR);
             }
         }
 

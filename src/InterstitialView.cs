@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using OBTAVEL;
 using System;
+using System.Net;
 using UnityEngine.EventSystems;
 
 namespace OBTAVEL.ADS.TargetAd
@@ -745,9 +746,9 @@ namespace OBTAVEL.ADS.TargetAd
             else
             {
                 Texture2D texture;
-                // The image loads only when its download status is 200. Without it only the panel
+                // The image loads only when its download status is OK. Without it only the panel
                 // animation runs.
-                if((int)cachedApp.imageStatus == 200 && Texture2DUtils.TryLoad(cachedApp.GetImagePath(), out texture, TextureFormat.RGBA32))
+                if(cachedApp.imageStatus == HttpStatusCode.OK && Texture2DUtils.TryLoad(cachedApp.GetImagePath(), out texture, TextureFormat.RGBA32))
                 {
                     var promoObject = promoRect.gameObject;
 
@@ -808,7 +809,7 @@ namespace OBTAVEL.ADS.TargetAd
         {
             // The speed is set so the resize always takes 0.7 s whatever the distance. For
             // example, 326 to 768 moves 442 at about 631 per second.
-            var multiplierPanelHeigh = (1 / 0.7f) * Mathf.Abs(bottomPanelRect.sizeDelta.y - height);
+            var multiplierPanelHeigh = (1 / openInterDuration) * Mathf.Abs(bottomPanelRect.sizeDelta.y - height);
             var currSizePanel = bottomPanelRect.sizeDelta.y;
 
             var screenScheet = ServiceContainer.canvas.sizeDelta;
@@ -857,7 +858,7 @@ namespace OBTAVEL.ADS.TargetAd
             // The icon column, and so the text's left edge, is capped at 55% of the canvas width.
             var maxLeftOffset = ServiceContainer.canvas.sizeDelta.x * 0.55f;
 
-            var multiplierPanelHeigh = (1/0.7f) * Mathf.Abs(bottomPanelRect.sizeDelta.y - height);
+            var multiplierPanelHeigh = (1 / openInterDuration) * Mathf.Abs(bottomPanelRect.sizeDelta.y - height);
             var currPanelSize = bottomPanelRect.sizeDelta.y;
 
             closeButton.StartCoroutine(DOMoveInstallButton(visible, height));
@@ -936,7 +937,7 @@ namespace OBTAVEL.ADS.TargetAd
 
             var tempPos = installButtonRect.anchoredPosition;
             // As with the panel, the move always takes 0.7 s.
-            var multiplierPositionBtn = (1/0.7f) * Vector2.Distance(tempPos, targetBtnPos);
+            var multiplierPositionBtn = (1 / openInterDuration) * Vector2.Distance(tempPos, targetBtnPos);
 
             while (tempPos != targetBtnPos)
             {
