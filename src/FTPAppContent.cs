@@ -15,8 +15,7 @@ namespace OBTAVEL.ADS.TargetAd
         /// </summary>
         public static string UnencodeHtml(string str)
         {
-            int i = 0;
-            i = str.IndexOf("&#", i);
+            int i = str.IndexOf("&#");
             while (i > -1)
             {
                 int num = (str.IndexOf(";", i) - i) + 1;

@@ -101,7 +101,7 @@ namespace OBTAVEL.ADS.TargetAd
             var rootObject = CanvasConstructor.AddObject("HomeVideo", ServiceContainer.canvas, out rootRect, new Vector4(0, 0, 1, 1), Rect.zero, 0.5f, 0.5f, null);
             rootObject.AddComponent<RawImage>().color = new Color(0.4f, 0.4f, 0.4f);
 
-            var bg = CanvasConstructor.AddObject("Promo", rootRect, out promoRect, new Vector4(0, 0, 1, 1), Rect.zero, 0.5f, 1, null);
+            CanvasConstructor.AddObject("Promo", rootRect, out promoRect, new Vector4(0, 0, 1, 1), Rect.zero, 0.5f, 1, null);
 
             if (staticMode)
             {

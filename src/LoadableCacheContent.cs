@@ -85,7 +85,7 @@ namespace OBTAVEL.ADS.TargetAd
 										"|Code:" + webRequest.responseCode + '\n' +
 										webRequest.url);
 					if (complete != null)
-						complete((HttpStatusCode)(int)webRequest.responseCode);
+						complete((HttpStatusCode)webRequest.responseCode);
 				}
 				else
 				{

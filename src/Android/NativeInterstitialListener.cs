@@ -1,6 +1,5 @@
 namespace OBTAVEL.ADS.TargetAd.Android
 {
-	using System;
 	using UnityEngine;
 
 	/// <summary>
@@ -18,12 +17,12 @@ namespace OBTAVEL.ADS.TargetAd.Android
 		}
 		public void Show()
 		{
-			NextFrameCall.Add((Action)handler.ShowInterstitial);
+			NextFrameCall.Add(handler.ShowInterstitial);
 		}
 
 		public void Destroy()
 		{
-			NextFrameCall.Add((Action)handler.Dispose);
+			NextFrameCall.Add(handler.Dispose);
 		}
 	}
 }

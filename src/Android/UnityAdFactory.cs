@@ -19,7 +19,7 @@ namespace OBTAVEL.ADS.TargetAd.Android
 			ServerParams param = ServerParams.FromJson(serverParams);
 
 			InterstitialObject obj = new InterstitialObject(listener, param, handleComplete);
-			NextFrameCall.Add((System.Action)obj.Request);
+			NextFrameCall.Add(obj.Request);
 
 			// The returned proxy is the only way native code can later show or destroy this ad.
 			return new NativeInterstitialListener(obj);
@@ -31,7 +31,7 @@ namespace OBTAVEL.ADS.TargetAd.Android
 			ServerParams param = ServerParams.FromJson(serverParams);
 
 			BannerObject obj = new BannerObject(listener, param);
-			NextFrameCall.Add((System.Action)obj.Request);
+			NextFrameCall.Add(obj.Request);
 		}
 
 		public static void CreateNative()

@@ -38,7 +38,7 @@ namespace OBTAVEL.ADS.TargetAd.Unity
 
 			interstitial = new InterstitialObject(this, settings, handleComplete);
 			// The request is deferred to the next frame through NextFrameCall.
-			NextFrameCall.Add((Action)interstitial.Request);
+			NextFrameCall.Add(interstitial.Request);
 		}
 
 		public void Show()
