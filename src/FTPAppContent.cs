@@ -18,10 +18,10 @@ namespace OBTAVEL.ADS.TargetAd
             int i = str.IndexOf("&#");
             while (i > -1)
             {
-                int num = (str.IndexOf(";", i) - i) + 1;
-                if (num <= 0)
+                int length = (str.IndexOf(";", i) - i) + 1;
+                if (length <= 0)
                     break;
-                str = str.Remove(i, num);
+                str = str.Remove(i, length);
                 i = str.IndexOf("&#", i);
             }
             return str;

@@ -480,8 +480,8 @@ namespace OBTAVEL.ADS.TargetAd
         {
             if (disposed) return;
 
-            var coolHeight = CalculateBottomPanelHeight();
-            var go = CanvasConstructor.AddObject("InstallPanel", rootRect, out bottomPanelRect, new Vector4(0, 0, 1, 0), new Rect(0, 0, 0, coolHeight), 0.5f, 0);
+            var panelHeight = CalculateBottomPanelHeight();
+            var go = CanvasConstructor.AddObject("InstallPanel", rootRect, out bottomPanelRect, new Vector4(0, 0, 1, 0), new Rect(0, 0, 0, panelHeight), 0.5f, 0);
 
             // In static mode the root already forwards clicks, so the panel does not add a second
             // handler.
@@ -497,13 +497,13 @@ namespace OBTAVEL.ADS.TargetAd
 
             if(isPortrait)
             {
-                var screenScheet = ServiceContainer.canvas.sizeDelta;
+                var screenSize = ServiceContainer.canvas.sizeDelta;
                 panelGridLayout = go.AddComponent<GridLayoutGroup>();
 
                 panelGridLayout.childAlignment = TextAnchor.UpperCenter;
-                panelGridLayout.cellSize = new Vector2(screenScheet.x * 0.49f, coolHeight - 75);
+                panelGridLayout.cellSize = new Vector2(screenSize.x * 0.49f, panelHeight - 75);
                 panelGridLayout.padding = new RectOffset(0, 0, 65, 0);
-                panelGridLayout.spacing = new Vector2(0, screenScheet.y * 0.018f);
+                panelGridLayout.spacing = new Vector2(0, screenSize.y * 0.018f);
             }
 
             var imgRect = go.AddComponent<RawImage>();
@@ -571,7 +571,7 @@ namespace OBTAVEL.ADS.TargetAd
                 nameRect.gameObject.AddComponent<Outline>();
             }
 
-            var installBtnSize = isPortrait ? coolHeight * 0.43f : btnSizeinstal;
+            var installBtnSize = isPortrait ? panelHeight * 0.43f : btnSizeinstal;
 
             var installButtonObj = CanvasConstructor.AddObject("InstallBtn", isPortrait ? panelRect : bottomPanelRect, out installButtonRect, Vector4.one,
                 new Rect(-installBtnSize * 0.5f - 5, -20, installBtnSize, installBtnSize), 0.5f, 0.5f);
@@ -667,7 +667,7 @@ namespace OBTAVEL.ADS.TargetAd
             }
 
             // Portrait sets the install button position directly, without animating it.
-            if (isPortrait) installButtonRect.anchoredPosition = GetTargetInstallPos(true, coolHeight);
+            if (isPortrait) installButtonRect.anchoredPosition = GetTargetInstallPos(true, panelHeight);
 
             if (staticMode)
             {
@@ -777,16 +777,16 @@ namespace OBTAVEL.ADS.TargetAd
         private void OpenInterAnimation()
         {
             bool hasPromoImage = promoImage;
-            var screenScheet = ServiceContainer.canvas.sizeDelta;
+            var screenSize = ServiceContainer.canvas.sizeDelta;
 
             // In portrait with a picture, the panel takes the space the fitted promo leaves, which
             // is the negative of its sizeDelta. Otherwise it takes 40% of the screen height.
-            var sizeDeltaY = isPortrait && hasPromoImage ? -promoRect.sizeDelta.y : screenScheet.y * 0.4f;
+            var sizeDeltaY = isPortrait && hasPromoImage ? -promoRect.sizeDelta.y : screenSize.y * 0.4f;
 
             if(!isPortrait && restartButtonRect)
             {
                 // In landscape the restart button is centred in the area above the panel.
-                var offsetY = (screenScheet.y * 0.3f + (hasPromoImage ? promoRect.sizeDelta.y : 0)) * 0.5f;
+                var offsetY = (screenSize.y * 0.3f + (hasPromoImage ? promoRect.sizeDelta.y : 0)) * 0.5f;
                 restartButtonRect.anchoredPosition = new Vector2(0, offsetY);
             }
 
@@ -812,12 +812,12 @@ namespace OBTAVEL.ADS.TargetAd
             var multiplierPanelHeigh = (1 / openInterDuration) * Mathf.Abs(bottomPanelRect.sizeDelta.y - height);
             var currSizePanel = bottomPanelRect.sizeDelta.y;
 
-            var screenScheet = ServiceContainer.canvas.sizeDelta;
+            var screenSize = ServiceContainer.canvas.sizeDelta;
             
 
             if (visible)
             {
-                panelGridLayout.cellSize = new Vector2(screenScheet.x - 10, height * 0.42f - screenScheet.y * 0.018f - 15);
+                panelGridLayout.cellSize = new Vector2(screenSize.x - 10, height * 0.42f - screenSize.y * 0.018f - 15);
 
                 var nameRectHeight = height * 0.16f;
                 if (nameRect) nameRect.sizeDelta = new Vector2(0, nameRectHeight);
@@ -826,7 +826,7 @@ namespace OBTAVEL.ADS.TargetAd
             else
             {
                 if (nameRect) nameRect.sizeDelta = new Vector2(0, 60);
-                panelGridLayout.cellSize = new Vector2(screenScheet.x * 0.49f, height - 75);
+                panelGridLayout.cellSize = new Vector2(screenSize.x * 0.49f, height - 75);
                 panelGridLayout.padding = new RectOffset(0, 0, 65, 0);
             }
 
