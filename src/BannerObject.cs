@@ -15,7 +15,7 @@ namespace OBTAVEL.ADS.TargetAd
     {
         private readonly IBannerListener adapter;
         private readonly ServerParams settings;
-        private int startSearchContetnIndex;
+        private int startSearchContentIndex;
 
         private CachedApp cachedApp;
         private Model modelApp;
@@ -41,7 +41,7 @@ namespace OBTAVEL.ADS.TargetAd
 
             // Moves the banner cursor to the first app with a cached image and shows left, so the
             // loop below stops when it wraps back here.
-            startSearchContetnIndex = TargetAdManager.contentData.SetNextReadyIndex(settings.model, AdContent.BannerOnly);
+            startSearchContentIndex = TargetAdManager.contentData.SetNextReadyIndex(settings.model, AdContent.BannerOnly);
             FindNextCache();
         }
 
@@ -67,7 +67,7 @@ namespace OBTAVEL.ADS.TargetAd
                 // a match, every app was tried once.
                 currentIndex = TargetAdManager.contentData.SetNextBannerIndex();
 
-            } while (startSearchContetnIndex != currentIndex);
+            } while (startSearchContentIndex != currentIndex);
 
             // No app has a usable banner for this model.
             adapter.OnAdFailedToLoad(TargetAdManager.CODE_NO_FILL);
@@ -83,7 +83,7 @@ namespace OBTAVEL.ADS.TargetAd
             {
                 // A missing image on the server skips to the next app; deferring a frame keeps the
                 // search off this download callback's stack. Back at the start, every app was tried.
-                if (TargetAdManager.contentData.smallBannerIndex == startSearchContetnIndex)
+                if (TargetAdManager.contentData.smallBannerIndex == startSearchContentIndex)
                     adapter.OnAdFailedToLoad(TargetAdManager.CODE_NO_FILL);
                 else NextFrameCall.Add(FindNextCache);
             }
@@ -117,7 +117,7 @@ namespace OBTAVEL.ADS.TargetAd
 
             // Missing icon or unreadable cached image falls through to the next app, until every app
             // was tried.
-            if (TargetAdManager.contentData.smallBannerIndex == startSearchContetnIndex)
+            if (TargetAdManager.contentData.smallBannerIndex == startSearchContentIndex)
                 adapter.OnAdFailedToLoad(TargetAdManager.CODE_NO_FILL);
             else NextFrameCall.Add(FindNextCache);
         }

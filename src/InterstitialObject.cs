@@ -21,7 +21,7 @@ namespace OBTAVEL.ADS.TargetAd
         private InterstitialView player;
         private CachedApp cachedApp;
         private Model appModel;
-        private int startSearchContetnIndex;
+        private int startSearchContentIndex;
 
         public InterstitialObject (IInterstitialListener adapter, ServerParams serverParams, bool handleComplete)
         {
@@ -54,7 +54,7 @@ namespace OBTAVEL.ADS.TargetAd
 
             // Rewarded placements always search for rewarded-capable models, whatever content is
             // set.
-            startSearchContetnIndex = TargetAdManager.contentData.SetNextReadyIndex(settings.model, handleComplete ? AdContent.RewardedOnly : settings.content);
+            startSearchContentIndex = TargetAdManager.contentData.SetNextReadyIndex(settings.model, handleComplete ? AdContent.RewardedOnly : settings.content);
             FindNextCache ();
         }
 
@@ -90,7 +90,7 @@ namespace OBTAVEL.ADS.TargetAd
 
                 currentIndex = TargetAdManager.contentData.SetNextIndex(type);
                 
-            } while (startSearchContetnIndex != currentIndex);
+            } while (startSearchContentIndex != currentIndex);
 
             
             adapter.OnAdFailedToLoad(TargetAdManager.CODE_NO_FILL);
@@ -167,7 +167,7 @@ namespace OBTAVEL.ADS.TargetAd
             else if (result == HttpStatusCode.NotFound)
             {
                 // Back at the start, every app was tried once.
-                if (TargetAdManager.contentData.GetIndex(settings.model) == startSearchContetnIndex)
+                if (TargetAdManager.contentData.GetIndex(settings.model) == startSearchContentIndex)
                     adapter.OnAdFailedToLoad(TargetAdManager.CODE_NO_FILL);
                 else NextFrameCall.Add (FindNextCache);
             }

@@ -75,7 +75,7 @@ namespace OBTAVEL.ADS.TargetAd
         private RectTransform marketInfoRect;
         private RectTransform restartButtonRect;
 
-        private const float btnSizeinstal = 130;
+        private const float btnSizeInstall = 130;
         private const float btnSizeYScalePortrait = 0.0822f;
         private const float btnVisibleSizeYScalePortrait = 0.0486f;
         private const float btnSizeYScaleHorizontal = 0.11f;
@@ -547,7 +547,7 @@ namespace OBTAVEL.ADS.TargetAd
                 {
                     // In landscape the name fills the space between the icon and the install
                     // button, with 5 units of margin.
-                    nameOffset = new Rect(offset, -10, -offset - btnSizeinstal - 5, 60);
+                    nameOffset = new Rect(offset, -10, -offset - btnSizeInstall - 5, 60);
                 }
 
                 var nameText = CanvasConstructor.AddText(isPortrait ? bottomPanelRect : panelRect, new Vector4(0, 1, 1, 1), nameOffset, 0, 1);
@@ -571,7 +571,7 @@ namespace OBTAVEL.ADS.TargetAd
                 nameRect.gameObject.AddComponent<Outline>();
             }
 
-            var installBtnSize = isPortrait ? panelHeight * 0.43f : btnSizeinstal;
+            var installBtnSize = isPortrait ? panelHeight * 0.43f : btnSizeInstall;
 
             var installButtonObj = CanvasConstructor.AddObject("InstallBtn", isPortrait ? panelRect : bottomPanelRect, out installButtonRect, Vector4.one,
                 new Rect(-installBtnSize * 0.5f - 5, -20, installBtnSize, installBtnSize), 0.5f, 0.5f);
@@ -592,7 +592,7 @@ namespace OBTAVEL.ADS.TargetAd
             }
             else
             {
-                marketInfoOffset = new Rect(offset, 10, -offset - btnSizeinstal - 5, 30);
+                marketInfoOffset = new Rect(offset, 10, -offset - btnSizeInstall - 5, 30);
             }
 
             var marketInfoObject = CanvasConstructor.AddObject("MarketInfo", panelRect, out marketInfoRect, new Vector4(0, 0, 1, 0), marketInfoOffset, 0, 0);
@@ -809,7 +809,7 @@ namespace OBTAVEL.ADS.TargetAd
         {
             // The speed is set so the resize always takes 0.7 s whatever the distance. For
             // example, 326 to 768 moves 442 at about 631 per second.
-            var multiplierPanelHeigh = (1 / openInterDuration) * Mathf.Abs(bottomPanelRect.sizeDelta.y - height);
+            var multiplierPanelHeight = (1 / openInterDuration) * Mathf.Abs(bottomPanelRect.sizeDelta.y - height);
             var currSizePanel = bottomPanelRect.sizeDelta.y;
 
             var screenSize = ServiceContainer.canvas.sizeDelta;
@@ -838,7 +838,7 @@ namespace OBTAVEL.ADS.TargetAd
             // MoveTowards lands exactly on the target, so this exact comparison still ends.
             while (bottomPanelRect.sizeDelta.y != height)
             {
-                currSizePanel = Mathf.MoveTowards(currSizePanel, height, Time.unscaledDeltaTime * multiplierPanelHeigh);
+                currSizePanel = Mathf.MoveTowards(currSizePanel, height, Time.unscaledDeltaTime * multiplierPanelHeight);
                 bottomPanelRect.sizeDelta = new Vector2(0, currSizePanel);
                 yield return null;
             }
@@ -852,13 +852,13 @@ namespace OBTAVEL.ADS.TargetAd
 
         private IEnumerator DOSizeBottomPanelHorizontal(bool visible, float height)
         {
-            var rightOffset = visible ? btnSizeinstal : 10;
-            var targetRightOffset = visible ? 10 : btnSizeinstal;
+            var rightOffset = visible ? btnSizeInstall : 10;
+            var targetRightOffset = visible ? 10 : btnSizeInstall;
 
             // The icon column, and so the text's left edge, is capped at 55% of the canvas width.
             var maxLeftOffset = ServiceContainer.canvas.sizeDelta.x * 0.55f;
 
-            var multiplierPanelHeigh = (1 / openInterDuration) * Mathf.Abs(bottomPanelRect.sizeDelta.y - height);
+            var multiplierPanelHeight = (1 / openInterDuration) * Mathf.Abs(bottomPanelRect.sizeDelta.y - height);
             var currPanelSize = bottomPanelRect.sizeDelta.y;
 
             closeButton.StartCoroutine(DOMoveInstallButton(visible, height));
@@ -867,13 +867,13 @@ namespace OBTAVEL.ADS.TargetAd
             {
                 var deltaTime = Time.unscaledDeltaTime;
 
-                currPanelSize = Mathf.MoveTowards(currPanelSize, height, deltaTime * multiplierPanelHeigh);
+                currPanelSize = Mathf.MoveTowards(currPanelSize, height, deltaTime * multiplierPanelHeight);
                 bottomPanelRect.sizeDelta = new Vector2(0, currPanelSize);
 
                 var leftOffset = Mathf.Min(maxLeftOffset, currPanelSize);
                 // The text's right margin moves between 130 (room for the install button) and 10
                 // over the same 0.7 s.
-                rightOffset = Mathf.MoveTowards(rightOffset, targetRightOffset, deltaTime * multiplierPanelHeigh);
+                rightOffset = Mathf.MoveTowards(rightOffset, targetRightOffset, deltaTime * multiplierPanelHeight);
 
                 leftOffset -= 10;
 

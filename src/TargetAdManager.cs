@@ -8,7 +8,7 @@ namespace OBTAVEL.ADS.TargetAd
 
 	public static class TargetAdManager
 	{
-		internal const string analitycEvent = "OBTAVELTargetAd";
+		internal const string analyticsEvent = "OBTAVELTargetAd";
 		internal const string logTag = "OBTAVEL Target Ads ";
 		internal const string resourcesRoot = "HomeAds/";
 
@@ -114,7 +114,7 @@ namespace OBTAVEL.ADS.TargetAd
 
 		public static void AnalyticsLog(ModelType model, string type, string state)
 		{
-			AnalyticsManager.Log(analitycEvent, new Dictionary<string, object>
+			AnalyticsManager.Log(analyticsEvent, new Dictionary<string, object>
 				 {
 					 { "model", model.ToString()},
 					 { "ad", type },
