@@ -506,20 +506,20 @@ namespace OBTAVEL.ADS.TargetAd
                 panelGridLayout.spacing = new Vector2(0, screenSize.y * 0.018f);
             }
 
-            var imgRect = go.AddComponent<RawImage>();
-            imgRect.color = new Color32(0, 0, 0, 100);
+            var panelImage = go.AddComponent<RawImage>();
+            panelImage.color = new Color32(0, 0, 0, 100);
 
             float offset = 10;
             if(cachedApp.icon)
             {
                 // Icon width is tracked in offset so that the landscape name and store row start
                 // to the right of it.
-                var iconRect = CanvasConstructor.AddObject("Icon", bottomPanelRect, new Vector4(0, 0, 0.5f, 1), new Rect(offset, 5, 0, -30), isPortrait ? 0.5f : 0, 0.5f);
+                var iconObj = CanvasConstructor.AddObject("Icon", bottomPanelRect, new Vector4(0, 0, 0.5f, 1), new Rect(offset, 5, 0, -30), isPortrait ? 0.5f : 0, 0.5f);
 
                 var iconSize = Math.Min(bottomPanelRect.sizeDelta.y - 30, ServiceContainer.canvas.sizeDelta.x * 0.5f);
                 offset += iconSize;
 
-                var iconImg = iconRect.AddComponent<Image>();
+                var iconImg = iconObj.AddComponent<Image>();
                 iconImg.preserveAspect = true;
                 iconImg.sprite = cachedApp.icon;
             }
@@ -575,9 +575,9 @@ namespace OBTAVEL.ADS.TargetAd
 
             var installButtonObj = CanvasConstructor.AddObject("InstallBtn", isPortrait ? panelRect : bottomPanelRect, out installButtonRect, Vector4.one,
                 new Rect(-installBtnSize * 0.5f - 5, -20, installBtnSize, installBtnSize), 0.5f, 0.5f);
-            var keyImage = installButtonObj.AddComponent<Image>();
-            keyImage.preserveAspect = true;
-            keyImage.sprite = UnityEngine.Resources.Load<Sprite>("HomeAds/installIcon");
+            var installImage = installButtonObj.AddComponent<Image>();
+            installImage.preserveAspect = true;
+            installImage.sprite = UnityEngine.Resources.Load<Sprite>("HomeAds/installIcon");
 
             var pointerClick = installButtonObj.AddComponent<PointerClickHandler>();
             pointerClick.OnClick(clickAction);
@@ -634,14 +634,14 @@ namespace OBTAVEL.ADS.TargetAd
 
             if(!string.IsNullOrEmpty(marketIcon))
             {
-                var iconTexture = UnityEngine.Resources.Load<Sprite>(marketIcon);
-                if(iconTexture)
+                var iconSprite = UnityEngine.Resources.Load<Sprite>(marketIcon);
+                if(iconSprite)
                 {
                     var iconObject = CanvasConstructor.AddObject("MarketIcon", marketInfoRect, new Vector4(0, 0, 1, 1), new Rect(0, 0, 40, 0), 0.5f, 0.5f);
 
                     var icon = iconObject.AddComponent<Image>();
                     icon.preserveAspect = true;
-                    icon.sprite = iconTexture;
+                    icon.sprite = iconSprite;
 
 
                     string storeText = null;
