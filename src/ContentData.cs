@@ -47,10 +47,10 @@ namespace OBTAVEL.ADS.TargetAd
                 {
                     var content = File.ReadAllText(file);
                     loadedData = JsonUtility.FromJson<ContentData>(content);
-                    var todayUtc = DateTime.Today.ToBinary();
+                    var today = DateTime.Today.ToBinary();
                     // Data is reused only on the day it was created; older data is passed on to be
                     // refreshed.
-                    if (todayUtc == loadedData.createDate)
+                    if (today == loadedData.createDate)
                     {
                         loadedData.SetGroup (group);
                         if (result != null)
